@@ -67,6 +67,7 @@ namespace KNmPlStnBD
             g_valueB = valueB;
             var cliente = new ServiceWrapper<IKNmPlStnWCF>(valueA, valueB);
             com = cliente.Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
