@@ -66,6 +66,7 @@ namespace KNmPlStnBD
             g_valueA = valueA;
             g_valueB = valueB;
             var cliente = new ServiceWrapper<IKNmPlStnWCF>(valueA, valueB);
+            if (com != null) ((IClientChannel)com).Abort();
             com = cliente.Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
@@ -92,12 +93,10 @@ namespace KNmPlStnBD
                 if (resul == null) return DBNull.Value;
                 return resul;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resul == null) return DBNull.Value;
-                return resul;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception en)
             {
@@ -529,14 +528,10 @@ namespace KNmPlStnBD
                 pDataOUT = DataOUTArr;
                 return resul;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                Object[] DataINArr = (Object[])pDataIN;
-                Object[] DataOUTArr;
-                int resul = com.EjecutarSQL(DataINArr, out DataOUTArr, out pStError);
-                pDataOUT = DataOUTArr;
-                return resul;
+                // The server may already have run the statement, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }catch (System.Exception en)
             {
                 throw new COMException(en.GetType().FullName + "  " + en.Message);
@@ -549,7 +544,7 @@ namespace KNmPlStnBD
 
         /// <summary>
         /// A faulted WCF channel throws when Close is called, so it is aborted instead. Close is
-        /// used only for channels that are not faulted.
+        /// used only for channels that are not faulted, and a Close that fails aborts the channel.
         /// </summary>
         public void Dispose()
         {
@@ -561,7 +556,18 @@ namespace KNmPlStnBD
                 }
                 else
                 {
-                    ((IClientChannel)com).Close();
+                    try
+                    {
+                        ((IClientChannel)com).Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
                 }
             }
         }

@@ -130,20 +130,35 @@ namespace KNmPlStnBD.Tests
         public void LostSession_IsRebuiltWithTheLastLogin()
         {
             Ingresa();
-            object owner = null, parametros = DBNull.Value, salida;
+            object owner = null, parametros = DBNull.Value;
             int registros;
-            string error;
 
             Reinicia(Clave);
             servidor.AS_GetRecords("dspPrueba", -1, out registros, 0, "", ref parametros, ref owner);
             Assert.Equal(1, registros);
 
-            Reinicia(Clave);
-            Assert.Equal(1, servidor.EjecutarSQL(new object[] { "select" }, out salida, out error));
-
             Reinicia("cambiada");
             var ex = Assert.Throws<COMException>(() => servidor.AS_GetRecords("dspPrueba", -1, out registros, 0, "", ref parametros, ref owner));
             Assert.Contains(Usuario, ex.Message);
+        }
+
+        [Fact]
+        public void TimedOutWrites_AreNotSentAgain()
+        {
+            object owner = null, salida;
+            int errores;
+            string error;
+
+            Ingresa();
+            Reinicia(Clave);
+            var ex = Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("dspPrueba", new byte[] { 1 }, 0, out errores, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+
+            servidor.Set_Appserver("localhost:" + puerto, "KNmPlStnWCF");
+            Ingresa();
+            Reinicia(Clave);
+            ex = Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "update" }, out salida, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
         }
 
         [Fact]
