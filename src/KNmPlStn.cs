@@ -12,7 +12,7 @@ namespace KNmPlStnBD
     [Guid("A6D7BDBD-4209-4778-ADBC-B58E9943EF62")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string address, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -31,8 +31,8 @@ namespace KNmPlStnBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_address;
+        private string g_service;
 
         /// <summary>
         /// This inactivity message replaces the original text whenever a method reports a broken or
@@ -54,18 +54,18 @@ namespace KNmPlStnBD
         {
             // The channel must be replaced before the login call, because WCF cannot reuse a
             // channel once it has faulted.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_address, g_service);
             // Only a result of 1 counts as a failed login here. ProgramLogin returns 0 when the
             // connection fails or times out, so that case does not throw at this point.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            var cliente = new ServiceWrapper<IKNmPlStnWCF>(valueA, valueB);
+            g_address = address;
+            g_service = service;
+            var cliente = new ServiceWrapper<IKNmPlStnWCF>(address, service);
             if (com != null) ((IClientChannel)com).Abort();
             com = cliente.Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
