@@ -199,7 +199,7 @@ namespace KNmPlStnBD
         {
             try
             {
-                return ((Object)com.AS_GetProviderNames());
+                return com.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -208,7 +208,7 @@ namespace KNmPlStnBD
             catch (CommunicationException)
             {    //El servidor miente dice que esta inactivo cuando se quitan las conexiones buscar esta exepcion y limpiar las variables
                 InicializaServer();
-                return ((Object)com.AS_GetProviderNames());
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
