@@ -305,9 +305,8 @@ namespace KNmPlStnBD
                 g_data_in = p_data_in;
                 // p_data_in must be an object[]. A cast failure is reported through the general
                 // catch as a COM error.
-                Object[] DataInArr = (Object[])p_data_in;
                 Object[] DataOutArr;
-                int resul = com.ProgramLogin(DataInArr, out DataOutArr, out p_txtError);
+                int resul = com.ProgramLogin((Object[])p_data_in, out DataOutArr, out p_txtError);
                 p_data_out = DataOutArr;
                 return resul;
             }
@@ -430,9 +429,8 @@ namespace KNmPlStnBD
             {
                 // A value that is not an object[] fails the cast inside the try block, so it is
                 // reported as a COM error.
-                Object[] pArrProgramaArr = (Object[])pArrPrograma;
                 Object[] DataOUTArr;
-                com.BuscarPathProgramaArreglo(pArrProgramaArr, pStParams, pStTipUsua, pStCodUsua, out DataOUTArr);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out DataOUTArr);
                 pDataOUT = DataOUTArr;
             }
             catch (FaultException ex)
@@ -457,9 +455,7 @@ namespace KNmPlStnBD
         {
             try
             {
-                Object[] pDataINArr = (Object[])pDataIN;
-                int resul = com.GenerarRMT(pDataINArr);
-                return resul;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -483,8 +479,7 @@ namespace KNmPlStnBD
         {
             try
             {
-                Object[] pDataINArr = (Object[])pDataIN;
-                com.AsignaEmpresa(pDataINArr);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -508,10 +503,8 @@ namespace KNmPlStnBD
         {
             try
             {
-                Object[] pDataINArr = (Object[])pDataIN;
                 Object[] DataOUTArr;
-
-                int resul = com.EjecutarSQL(pDataINArr, out DataOUTArr, out pStError);
+                int resul = com.EjecutarSQL((Object[])pDataIN, out DataOUTArr, out pStError);
                 pDataOUT = DataOUTArr;
                 return resul;
             }
@@ -522,9 +515,8 @@ namespace KNmPlStnBD
             catch (CommunicationException)
             {    //El servidor miente dice que esta inactivo cuando se quitan las conexiones buscar esta exepcion y limpiar las variables
                 InicializaServer();
-                Object[] DataINArr = (Object[])pDataIN;
                 Object[] DataOUTArr;
-                int resul = com.EjecutarSQL(DataINArr, out DataOUTArr, out pStError);
+                int resul = com.EjecutarSQL((Object[])pDataIN, out DataOUTArr, out pStError);
                 pDataOUT = DataOUTArr;
                 return resul;
             }
